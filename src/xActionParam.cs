@@ -577,10 +577,8 @@ namespace AlsaVik
                 {
                     int NameIndex = 0;
                     Component[] Components = Target.GetComponents<Component>();
-                    // NameIndex counts consecutive components with the same type name; any other
-                    // component in between resets it to 0. For example with components [A, B, A]
-                    // and ComponentNameIndex 1, neither A is chosen because the second A follows
-                    // B.
+                    // NameIndex counts the components with the same type name, so with components
+                    // [A, B, A] and ComponentNameIndex 1 the second A is chosen.
                     foreach (Component Component in Components)
                     {
                         if (Component.GetType().Name == ComponentName)
@@ -590,10 +588,6 @@ namespace AlsaVik
                                 this.Component = Component;
                             }
                             NameIndex++;
-                        }
-                        else
-                        {
-                            NameIndex = 0;
                         }
                     }
                 }

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.Text;
 using System.Threading;
+using Mono.Data.Sqlite;
 
 namespace AlsaVik
 {
@@ -142,7 +143,7 @@ namespace AlsaVik
 				if (xTime.Now() - AccessTime < 5 && Opened) return true;
 
 				// 연결 문자열을 얻는다.
-				ConnectionInfo.GetConnectionString();
+				string ConnectionString = ConnectionInfo.GetConnectionString();
 
 				// DB 종류에 따라 접속하기
 				switch (ConnectionInfo.Type)
@@ -169,7 +170,9 @@ namespace AlsaVik
 					case eType.SQLite:
 					default:
 						{
-							Connection.Open();
+							// A connection still open after 5 s is kept as it is.
+							if (Connection == null) Connection = new SqliteConnection(ConnectionString);
+							if (!Opened) Connection.Open();
 						}
 						break;
 				}
@@ -563,6 +566,8 @@ namespace AlsaVik
 								case eType.SQLite:
 								default:
 									{
+										Adapter = new SqliteDataAdapter((SqliteCommand)SelectCommand);
+										Builder = new SqliteCommandBuilder((SqliteDataAdapter)Adapter);
 									}
 									break;
 							}
@@ -1181,7 +1186,9 @@ namespace AlsaVik
 						}
 						else if (Data is xDataDateTime)
 						{
-							return "DATETIME";
+							// Stored as base64 text (Base64Query), which the provider cannot read
+							// back from a DATETIME column.
+							return "TEXT";
 						}
 						else if (Data is xDataString)
 						{

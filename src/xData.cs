@@ -136,6 +136,7 @@ namespace AlsaVik
             Select,
             Insert,
             Delete,
+            Update,
         }
 
         public eState State;

@@ -17,8 +17,7 @@ namespace AlsaVik
         public double Avg { get; private set; }             // 평균 체크 시간
 
         /// <summary>
-        /// Min starts at 0, and elapsed times are never negative when the end comes after the
-        /// start, so Min stays 0.
+        /// Min starts at the largest double, so the first check sets it.
         /// </summary>
         public xStopWatch(double UpdateFreq)
         {
@@ -27,7 +26,7 @@ namespace AlsaVik
             ElapsedTime = 0;
             Last = 0;
             Peak = 0;
-            Min = 0;
+            Min = double.MaxValue;
             Avg = 0;
 
             StartTime = EndTime = SectionTime = LastUpdateTime = xTime.Now();

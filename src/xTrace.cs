@@ -218,10 +218,12 @@ namespace AlsaVik
             try
             {
                 // This check runs without a lock, so two first constructions at once can each
-                // start a watcher.
+                // start a watcher. It is a background thread, so it does not keep the program
+                // running.
                 if (sThread == null)
                 {
                     sThread = new Thread(ThreadCheckTime);
+                    sThread.IsBackground = true;
                     sThread.Start();
                 }
 

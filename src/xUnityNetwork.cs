@@ -18,6 +18,9 @@ namespace AlsaVik
 			Disconnected		= -7,					//인터넷이 끊어짐
 			DelayOauth			= -25,					//재시도 오류 5초 딜레이
 			ParamError			= -1000,				//개인정보 오류
+			WWW_ErrorReqFaild	= -1001,				//전송 실패
+			WWW_ReceiveRetryOverError = -1002,		//재시도 초과
+			WWW_PacketProcessing = -1003,			//응답 처리중
 		}
 		
 		public 	static 	string 	ClientVersion  		= "1.0.0.0";

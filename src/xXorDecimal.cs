@@ -15,14 +15,17 @@ namespace AlsaVik
         }
 
         /// <summary>
-        /// The value passes through double, so the masked value keeps only double precision.
+        /// Masks the three words of the 96-bit integer with xXorDouble's key and keeps the sign and
+        /// scale, so the value comes back exactly.
         /// </summary>
         public static decimal XOR(decimal Data)
         {
-            double Tmp = Decimal.ToDouble(Data);
-            Tmp = xXorDouble.XOR(Tmp);
-            Data = new Decimal(Tmp);
-            return (Data);
+            int[] Bits = Decimal.GetBits(Data);
+            for (int i = 0; i < 3; i++)
+            {
+                Bits[i] ^= xXorDouble.sKey * 0x01010101;
+            }
+            return new Decimal(Bits);
         }
 
         public decimal Value
