@@ -228,7 +228,7 @@ namespace UnityEngine
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
-            Engine.invokes.Add(new Engine.Invoke { owner = this, method = methodName, next = Time.time + time, rate = repeatRate });
+            Engine.invokes.Add(new Engine.Invoke { owner = this, method = methodName, next = Engine.Clock + time, rate = repeatRate });
         }
 
         public void CancelInvoke(string methodName)

@@ -205,9 +205,9 @@ namespace AlsaVik.Tests
             Assert.Equal((0.1 + 0.3 + Watch.Last) / 3, Watch.Avg, 9);
 
             xStopWatch Check = new xStopWatch(0);
-            Check.Start(1);
-            Assert.True(Check.Check(1.1));
-            Assert.True(Check.Check(1.3));
+            Check.Start(1000);
+            Assert.True(Check.Check(1000.1));
+            Assert.True(Check.Check(1000.3));
             Assert.Equal(0.2, Check.Avg, 9);
             Assert.Equal(0.1, Check.Min, 9);
             Assert.Matches(@"^StopWatch : load = \d+\.\d{5}sec$", Check.GetSectionString("load"));
