@@ -55,7 +55,7 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return mTask.IsCompleted; } }
-        public float progress { get { return isDone ? 1 : 0; } }
+        public float progress { get { return isDone && mError == null ? 1 : 0; } }
         public string error { get { return isDone ? mError : null; } }
         public byte[] bytes { get { return isDone ? mTask.Result : null; } }
         public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
