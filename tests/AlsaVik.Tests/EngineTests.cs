@@ -222,7 +222,7 @@ namespace AlsaVik.Tests
             Param[3] = 1.5;
             Assert.Equal((sbyte)-2, Param.GetParam(1));
             Assert.Equal(1.5, Param[3]);
-            Assert.Equal(2L, Param.GetParams()[2] is long ? 2L : -1L);
+            Assert.IsType<long>(Param.GetParams()[2]);
             Assert.Null(Param.GetParam(14));
             Param.MemberName = "Probe/Score";
             Param.Initialize();
@@ -477,7 +477,7 @@ namespace AlsaVik.Tests
             Android.Send("login", Params => Answer = Params, "id", "pw");
             Assert.Equal(new[] { "id", "pw" }, Answer);
             Android.Send("push", null, "hello");
-            Assert.Equal(new[] { "push:hello" }, Android.Unasked);
+            Assert.Equal("push:hello", Assert.Single(Android.Unasked));
             Android.OnRecv("login¡again");
             Assert.Equal(new[] { "push:hello", "login:again" }, Android.Unasked);
 
