@@ -114,14 +114,13 @@ namespace UnityEngine
     {
         static System.Random sRandom = new System.Random();
         public static int Range(int min, int max) { return max <= min ? min : sRandom.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)sRandom.NextDouble() * (max - min); }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-    public enum RuntimePlatform { LinuxEditor, LinuxPlayer, WindowsEditor, OSXEditor, Android, IPhonePlayer }
+    public enum RuntimePlatform { LinuxEditor, Android, IPhonePlayer }
 
-    public enum TextureFormat { RGBA32, ARGB32, RGB24, DXT1, DXT5, PVRTC_RGB4 }
+    public enum TextureFormat { RGBA32, DXT1, PVRTC_RGB4 }
 
     public class PropertyAttribute : Attribute { }
 }
