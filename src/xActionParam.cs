@@ -811,7 +811,7 @@ namespace AlsaVik
             else if (Type == typeof(float       )) { Singles        [Index] = (float)Value;       }
             else if (Type == typeof(double      )) { Singles        [Index] = (float)(double)Value; }
             else if (Type == typeof(string      )) { Strings        [Index] = (string)Value;      }
-            else if (Type == typeof(Enum        )) { Enums          [Index] = (Enum) Value;       }
+            else if (Value is Enum             ) { Enums          [Index] = (Enum) Value;       }
             else if (Type == typeof(Color       )) { Colors         [Index] = (Color)Value;       }
             else if (Type == typeof(Rect        )) { Rects          [Index] = (Rect) Value;       }
             else if (Type == typeof(Vector2     )) { Vector2s       [Index] = (Vector2)Value;     }

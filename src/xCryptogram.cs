@@ -67,7 +67,7 @@ namespace AlsaVik
         public static byte[] Encrypt(byte[] data, byte[] iv, byte[] key, int DataSize = 0, int DataOffset = 0)
         {
             // Cryptography Version
-            if (DataSize == 0) DataSize = data.Length;
+            if (DataSize == 0) DataSize = data.Length - DataOffset;
             // Any failure, such as a wrong key or IV length, returns null and does not throw.
             // Callers must check for null.
             try
@@ -132,7 +132,7 @@ namespace AlsaVik
         /// <returns>the decrypted data as a byte[]</returns>
         public static byte[] Decrypt(byte[] data, byte[] iv, byte[] key, int DataSize = 0, int DataOffset = 0)
         {
-            if (DataSize == 0) DataSize = data.Length;
+            if (DataSize == 0) DataSize = data.Length - DataOffset;
             // Cryptography Version
             try
             {

@@ -69,7 +69,7 @@ namespace AlsaVik
 
         public static void LogLimit(string Key, object Values, int Limit = 1)
         {
-            LogLimit(2, Key, Values, Limit);
+            LogLimit(4, Key, Values, Limit);
         }
 
         /// <summary>

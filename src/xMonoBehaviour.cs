@@ -72,25 +72,25 @@ namespace AlsaVik
         string LogToString(params object[] Values)
         {
             StringBuilder Sb = new StringBuilder();
+            // Frame 2 skips LogToString and the Log, Warning or Error wrapper, so it names the
+            // method that called the wrapper. Calling LogToString from any other depth names
+            // the wrong method.
+            Sb.AppendFormat("[{0}] [{1}] [{2}] ", gameObject.name, GetType().Name, new StackTrace(false).GetFrame(2).GetMethod().Name);
+            int i = 0;
+            foreach (object Value in Values)
+            {
+                if (i != 0) { Sb.Append(','); }
+                Sb.Append(Value);
+                i++;
+            }
             if (xDebug.IsOutLog)
             {
-                // Frame 2 skips LogToString and the Log, Warning or Error wrapper, so it names the
-                // method that called the wrapper. Calling LogToString from any other depth names
-                // the wrong method.
-                Sb.AppendFormat("[{0}] [{1}] [{2}] ", gameObject.name, GetType().Name, new StackTrace(false).GetFrame(2).GetMethod().Name);
-                int i = 0;
-                foreach (object Value in Values)
-                {
-                    if (i != 0) { Sb.Append(','); }
-                    Sb.Append(Value);
-                    i++;
-                }
                 LogList.Add(Sb.ToString());
                 // The shared list is capped at 1000 entries, dropping the oldest. It is static, so
                 // all instances and scenes share it.
                 if (LogList.Count > 1000) { LogList.RemoveAt(0); }
             }
-            // When logging is off, an empty string is returned and nothing is recorded.
+            // When logging is off, nothing is recorded.
             return Sb.ToString();
         }
 

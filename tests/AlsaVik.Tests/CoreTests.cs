@@ -47,6 +47,9 @@ namespace AlsaVik.Tests
             Assert.Equal("payload", Encoding.ASCII.GetString(xCryptogram.Decrypt(Sealed, IV, Key)));
             byte[] Framed = new byte[] { 9, 9 }.Concat(Sealed).ToArray();
             Assert.Equal("payload", xCryptogram.DecryptString(Framed, IV, Key, Sealed.Length, 2));
+            byte[] Tail = xCryptogram.Encrypt(Encoding.ASCII.GetBytes("--payload--"), IV, Key, DataOffset: 4);
+            Assert.Equal(16, Tail.Length);
+            Assert.Equal("yload--", xCryptogram.DecryptString(new byte[] { 9, 9 }.Concat(Tail).ToArray(), IV, Key, DataOffset: 2));
         }
     }
 
@@ -286,6 +289,9 @@ namespace AlsaVik.Tests
                 Assert.Matches(@"\[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}\] \[AlsaVik\] loud,2", Line);
                 string Limited = Capture.Console(() => { for (int i = 0; i < 3; i++) xDebug.LogLimit("key-" + GetHashCode(), "once", 2); });
                 Assert.Equal(2, Limited.Split("once").Length - 1);
+                string Where = Capture.Console(() => xDebug.LogLimit("where-" + GetHashCode(), "here"));
+                Assert.Contains("LogsOnlyWhileOnAndLimitCounts", Where);
+                Assert.DoesNotContain("xDebug.LogLimit", Where);
 
                 string File = string.Format("AlsaVik-{0:yyyy-MM-dd}.log", DateTime.Now);
                 System.IO.File.Delete(File);

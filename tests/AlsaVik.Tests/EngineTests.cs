@@ -86,8 +86,11 @@ namespace AlsaVik.Tests
             Assert.Null(Probe.GetValue("Missing"));
 
             xMonoBehaviour.LogList.Clear();
-            Capture.Console(Probe.Speak);
+            string Quiet = Capture.Console(Probe.Speak);
             Assert.Empty(xMonoBehaviour.LogList);
+            Assert.Contains("[Child] [Probe] [Speak] careful", Quiet);
+            Assert.Contains("[Child] [Probe] [Speak] bad", Quiet);
+            Assert.DoesNotContain("hi,1", Quiet);
             xDebug.IsOutLog = true;
             try { Capture.Console(Probe.Speak); }
             finally { xDebug.IsOutLog = false; }
@@ -164,8 +167,7 @@ namespace AlsaVik.Tests
 
             AnimationCurve Curve = new AnimationCurve();
             xActionParam Take = Scene.Step(Target, "Probe/Take/(Boolean,SByte,Int64,Double,String,Enum,Color,Rect,Vector2,Vector3,Vector4,Bounds,AnimationCurve,GameObject)",
-                true, (sbyte)-3, 5L, 2.5, "text", null, new Color(1, 0, 0), new Rect(1, 2, 3, 4), new Vector2(1, 2), new Vector3(1, 2, 3), new Vector4(1, 2, 3, 4), new Bounds(Vector3.one, Vector3.one), Curve, Target);
-            Take.Enums[5] = Mood.Angry;
+                true, (sbyte)-3, 5L, 2.5, "text", Mood.Angry, new Color(1, 0, 0), new Rect(1, 2, 3, 4), new Vector2(1, 2), new Vector3(1, 2, 3), new Vector4(1, 2, 3, 4), new Bounds(Vector3.one, Vector3.one), Curve, Target);
             xActionParam Field = Scene.Step(Target, "Probe/Label", "set");
             xActionParam Twice = Scene.Step(Target, "Probe/Twice/(Int32)", 21);
             xActionParam Keep = Scene.Step(Target, "Probe/Keep/(Int32)", 0);
