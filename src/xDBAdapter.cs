@@ -35,7 +35,8 @@ namespace AlsaVik
 		{
 			// Only columns holding a non-null value in Row are listed. The primary key clause goes
 			// inside the same parentheses. For example: CREATE TABLE IF NOT EXISTS `t` (`id` INT
-			// AUTO_INCREMENT,`name` TEXT, PRIMARY KEY(`id`)).
+			// AUTO_INCREMENT,`name` TEXT, PRIMARY KEY(`id`)). SQLite numbers an auto-increment key
+			// only when it is declared exactly INTEGER, so there it is written `id` INTEGER.
 			SB.Append(" (");			// (
 
 			// 행에 저장된 열만 추가
@@ -50,10 +51,10 @@ namespace AlsaVik
 					SB.Append('`');
 					SB.Append(DataColumn.Name);
 					SB.Append("` ");
-					SB.Append(Connection.DBType(Data));
+					SB.Append(DataColumn.AutoIncrement && Connection.ConnectionInfo.Type == xDBConnection.eType.SQLite ? "INTEGER" : Connection.DBType(Data));
 
 					// 자동 증가
-					if (DataColumn.AutoIncrement)
+					if (DataColumn.AutoIncrement && Connection.ConnectionInfo.Type != xDBConnection.eType.SQLite)
 					{
 						SB.Append(" AUTO_INCREMENT");
 					}
@@ -112,9 +113,9 @@ namespace AlsaVik
 			}
 			else
 			{
-				// Other values use ToString under the current culture, so decimals and floats may
-				// render with a comma separator on some cultures.
-				SB.Append(Value);
+				// Other values are written in the invariant culture, so decimals and floats keep a
+				// '.' separator whatever the current culture.
+				SB.Append(Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture));
 			}
 			return SB;
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -31,6 +32,12 @@ namespace AlsaVik.Tests
         [xDataPrimaryKey] public xDataInt Owner = new xDataInt(0, false);
         [xDataPrimaryKey] public xDataString Place = new xDataString("", false);
         public xDataInt Count = new xDataInt(0, false);
+    }
+
+    public class Ticket : xDataRow
+    {
+        [xDataPrimaryKey, xDataAutoIncrement] public xDataInt TicketId = new xDataInt(0, false);
+        public xDataString Topic = new xDataString("", false);
     }
 
     public class DatabaseTests
@@ -170,12 +177,25 @@ namespace AlsaVik.Tests
             Assert.True(Table.DBInsert(Db, Loose));
             Assert.True(Back.DBSelect(Db, "SELECT * FROM `Item`", true));
             Assert.Equal("loose", Back["9"].Name.Value);
+
+            CultureInfo Culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Item Comma = Table.InsertRow("88");
+                Comma.Price.Value = 12.5m; Comma.DoubleValue.Value = 0.5;
+                Assert.True(Table.DBUpdate(Db));
+                Assert.True(Back.DBSelect(Db, "SELECT * FROM `Item` WHERE `Id`=88", true));
+                Assert.Equal(12.5m, Back["88"].Price.Value);
+                Assert.Equal(0.5, Back["88"].DoubleValue.Value);
+            }
+            finally { CultureInfo.CurrentCulture = Culture; }
             Assert.True(Table.DBDrop(Db));
             Assert.False(Back.DBSelect(Db, "SELECT * FROM `Item`", true));
         }
 
         [Fact]
-        public void CompositePrimaryKeyJoinsItsParts()
+        public void CompositeKeysJoinTheirPartsAndAutoIncrementKeysAreNumbered()
         {
             xDBConnection Db = new xDBConnection(Memory());
             xDataTable<Slot> Table = new xDataTable<Slot>();
@@ -191,6 +211,18 @@ namespace AlsaVik.Tests
             Assert.Equal("3.bag", Table.RowKey);
             Assert.Equal(4, Table["3.bag"].Count.Value);
             Assert.Throws<xException>(() => Table.InsertRow("3"));
+
+            xDataTable<Ticket> Tickets = new xDataTable<Ticket>();
+            Assert.True(Tickets.DBCreate(Db));
+            foreach (string Topic in new[] { "a", "b" })
+            {
+                Ticket New = new Ticket();
+                New.Topic.Value = Topic;
+                Assert.True(Tickets.DBInsert(Db, New));
+            }
+            Assert.True(Tickets.DBSelect(Db, "SELECT * FROM `Ticket`", true));
+            Assert.Equal(2, Tickets.Count);
+            Assert.Equal("b", Tickets["2"].Topic.Value);
         }
     }
 
