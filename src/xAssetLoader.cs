@@ -25,6 +25,7 @@ namespace AlsaVik
 		
 		public	bool 	IsLoad 	= false;
 		public	float	Progress=0.0f;
+		bool			IsLoading = false;
 		
 		protected UnityEngine.Object		Asset	 = null;
 		public xAssetCache.Info				CacheInfo= null;
@@ -33,7 +34,7 @@ namespace AlsaVik
 		{			
 			// Update keeps retrying every frame until an asset is set; IsLoad stays false on
 			// failure.
-			if(IsLoad == true){ return; }					
+			if(IsLoad == true || IsLoading){ return; }					
 			Progress = 0.0f;
 			
 			if(UseMemoryCache)
@@ -53,8 +54,8 @@ namespace AlsaVik
 			}
 			else
 			{
-				// Nothing marks a load in progress, so a new coroutine may start on each frame
-				// until one finishes.
+				// IsLoading keeps a second load from starting while this one runs.
+				IsLoading = true;
 				StartCoroutine(LoadAsset());
 			} 
 		}
@@ -88,6 +89,7 @@ namespace AlsaVik
 				 	Error(Loader.error);
 					Loader.Dispose();
 					Loader = null; 
+					IsLoading = false;
 					yield break;
 				}
 				
@@ -123,6 +125,7 @@ namespace AlsaVik
 				Asset = Resources.Load<Texture2D>(AssetPath);
 				Log(AssetPath + ">>>>>>>>>>>>>>>>>>" + Asset);
 			}		        
+            IsLoading = false;
             OnFinish();
 			yield break;
 		}

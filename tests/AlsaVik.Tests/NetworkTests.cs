@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using AlsaVik;
 using UnityEngine;
 using Xunit;
@@ -29,6 +30,25 @@ namespace AlsaVik.Tests
             string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path);
             return Path + "/";
+        }
+
+        /// <summary>Answers every request with Body after a delay, so a download spans frames.</summary>
+        public static HttpListener Serve(int Port, byte[] Body)
+        {
+            HttpListener Server = new HttpListener();
+            Server.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+            Server.Start();
+            Task.Run(async () =>
+            {
+                while (Server.IsListening)
+                {
+                    HttpListenerContext Context = await Server.GetContextAsync();
+                    await Task.Delay(100);
+                    Context.Response.OutputStream.Write(Body);
+                    Context.Response.Close();
+                }
+            });
+            return Server;
         }
 
         public static int FreePort()
@@ -221,6 +241,25 @@ namespace AlsaVik.Tests
             Assert.Null(Called[0].Texture);
             Assert.False(Text.IsLoad);
             Application.platform = RuntimePlatform.LinuxEditor;
+
+            int Port = Files.FreePort();
+            HttpListener Server = Files.Serve(Port, Files.Png(4, 4));
+            try
+            {
+                new GameObject("Cache").AddComponent<xAssetCache>();
+                xAssetLoader.AssetURL = "http://127.0.0.1:" + Port + "/";
+                List<xTextureLoader> Once = new List<xTextureLoader>();
+                xTextureLoader Remote = Loader<xTextureLoader>("remote.png", true, true);
+                Remote.Callback = Once.Add;
+                Assert.True(Engine.RunUntil(() => Once.Count > 0));
+                Engine.RunFor(0.5f);
+                Assert.Single(Once);
+                Assert.Equal(1, Remote.CacheInfo.RefCount);
+                UnityEngine.Object.Destroy(Remote.gameObject);
+                Engine.Frame();
+                Assert.Equal(0, Remote.CacheInfo.RefCount);
+            }
+            finally { Server.Stop(); }
         }
     }
 }
