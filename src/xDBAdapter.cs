@@ -493,6 +493,14 @@ namespace AlsaVik
 						break;
 				}
 			}
+			// Reload clears the table before reading, so it waits while a row still holds an
+			// update, a delete or an insert that has not reached the database.
+			for (int i = 0; i < Table.Rows.Keys.Length && IsChange; i++)
+			{
+				xDataRow Row = (xDataRow)(object)Table.Rows.Values[i];
+				if (Row.State == xDataRow.eState.Insert || Row.State == xDataRow.eState.Delete) IsChange = false;
+				else if (Row.State == xDataRow.eState.Update) foreach (xDataObject DO in Row.Values) if (DO.Modify) IsChange = false;
+			}
 			if (IsChange && SelectQuery != null)
 			{
 				IsChange = false;

@@ -208,6 +208,9 @@ namespace AlsaVik
                     i++;
                 }
                 StringKey = IndexKeyToString(PrimaryKeys);
+                // Rows made with no key all hold the default key, so each further one gets a
+                // numbered table key and none replaces another before the database numbers them.
+                for (int n = 1; Rows.ContainsKey(StringKey); n++) { StringKey = IndexKeyToString(PrimaryKeys) + "#" + n; }
             }
             else
             {

@@ -223,6 +223,19 @@ namespace AlsaVik.Tests
             Assert.True(Tickets.DBSelect(Db, "SELECT * FROM `Ticket`", true));
             Assert.Equal(2, Tickets.Count);
             Assert.Equal("b", Tickets["2"].Topic.Value);
+
+            // Rows inserted with no key both reach the database; a pending update survives the
+            // reload that follows an insert.
+            Tickets.InsertRow().Topic.Value = "c";
+            Tickets.InsertRow().Topic.Value = "d";
+            Assert.Equal(4, Tickets.Count);
+            Tickets["1"].Topic.Value = "a2";
+            Tickets["1"].State = xDataRow.eState.Update;
+            Assert.True(Tickets.DBAdapter.Insert(Db));
+            Assert.Equal("a2", Tickets["1"].Topic.Value);
+            Assert.True(Tickets.DBUpdate(Db));
+            Assert.True(Tickets.DBSelect(Db, "SELECT * FROM `Ticket`", true));
+            Assert.Equal(new[] { "a2", "b", "c", "d" }, Array.ConvertAll(Tickets.Rows.Values, Row => (string)Row.Topic.Value));
         }
     }
 
