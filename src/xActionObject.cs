@@ -33,9 +33,9 @@ namespace AlsaVik
         /// </summary>
         void OnDestroy()
         {
-            // The entry is removed by name only, so destroying a duplicate-named object also drops
-            // the entry that belongs to the first object.
-            if (ActionObjects.ContainsKey(name)) { ActionObjects.Remove(name); }
+            // The entry is removed only when it is this object's, so destroying a duplicate-named
+            // object keeps the entry that belongs to the first object.
+            if (ActionObjects.ContainsKey(name) && ActionObjects[name] == gameObject) { ActionObjects.Remove(name); }
         }
 
         /// <summary>

@@ -56,8 +56,8 @@ namespace AlsaVik
         public object              Return;
         public Component           Component;
         /// <summary>
-        /// Shared across all instances and keyed by the short type name only, so two types with the
-        /// same Name in different namespaces would share one member list.
+        /// Shared across all instances and keyed by the full type name, so two types with the same
+        /// Name in different namespaces keep their own member lists.
         /// </summary>
         static Dictionary<string, List<xMemberInfo>> MemberCache = new Dictionary<string, List<xMemberInfo>>();
 
@@ -67,8 +67,8 @@ namespace AlsaVik
 
         /// <summary>
         /// Copies settings and argument arrays into new arrays; null or empty arrays in the source
-        /// stay null here. ComponentNameIndex, Return and Component are not copied, so the copy
-        /// resolves the first matching component by name.
+        /// stay null here. Return and Component are not copied, so the copy resolves its component
+        /// again by name and ComponentNameIndex.
         /// </summary>
         public xActionParam(xActionParam AParam)
         {
@@ -80,6 +80,7 @@ namespace AlsaVik
             Active         = AParam.Active;
             Target         = AParam.Target;
             ComponentName  = AParam.ComponentName;
+            ComponentNameIndex = AParam.ComponentNameIndex;
             MemberName     = AParam.MemberName;
             Delay          = AParam.Delay;
             Condition      = AParam.Condition;
@@ -597,7 +598,7 @@ namespace AlsaVik
                     Type = Component.GetType();
                 }
             }
-            string Key = Type.Name;
+            string Key = Type.FullName;
 
             if (MemberCache.ContainsKey(Key))
             {

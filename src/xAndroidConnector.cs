@@ -98,12 +98,13 @@ namespace AlsaVik
 			string[] Params = new string[Pack.Length-1];			
 			for(int i=1;i<Pack.Length;i++){ Params[i-1] = Pack[i]; }
 			
-			// A matching callback gets the params and is dropped; keys without one fall through to
-			// OnAndroid.
+			// A matching callback is dropped, then gets the params, so one it sends again with the
+			// same key stays; keys without one fall through to OnAndroid.
 			if(Callbacks.ContainsKey(Key))
 			{
-				Callbacks[Key](Params);
+				RecvCallback Callback = Callbacks[Key];
 				Callbacks.Remove(Key);
+				Callback(Params);
 				return;				
 			}
 			else

@@ -96,8 +96,8 @@ namespace AlsaVik
 		{
 			RaycastHit hit;				
 			// Any collider on the GUI camera's culling layers under the pointer counts as a GUI
-			// hit.
-			if(GUICamera != null && Physics.Raycast(GUICamera.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, GUICamera.cullingMask))
+			// hit, except the ground, which the main camera standing in for it also sees.
+			if(GUICamera != null && Physics.Raycast(GUICamera.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, GUICamera.cullingMask & ~GroundLayerMask))
 			{
 				return true;							
 			}

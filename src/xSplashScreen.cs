@@ -34,7 +34,9 @@ namespace AlsaVik
 			if(BGImages == null || BGImages.Length == 0 || BGImages[0] == null){ Debug.LogError("BGImages == 0"); return; }
 			
 			BGTexture = gameObject.AddComponent<GUITexture>();				
-			BGTexture.texture = (Texture)BGImages[UnityEngine.Random.Range(0, BGImages.Length)];						
+			// Empty slots are passed over; the first is known to hold an image.
+			Texture2D[] Images = Array.FindAll(BGImages, Image => Image != null);
+			BGTexture.texture = (Texture)Images[UnityEngine.Random.Range(0, Images.Length)];						
 			BGTexture.transform.position = new Vector3(0.5f, 0.5f, 0.0f);
 			// Zero scale makes pixelInset alone decide the on-screen size.
 			BGTexture.transform.localScale = new Vector3(0.0f, 0.0f, 1.0f);	
@@ -47,9 +49,9 @@ namespace AlsaVik
 				height	  = BGTexture.texture.height;					
 				break;
 			case eScaleType.ScaleToFit :
-				// Landscape fits the width and portrait the height; e.g. 1280x720 screen, 1024x512
-				// image gives 1280x640.
-				if(Screen.width >= Screen.height)
+				// An image at least as wide as the screen, for its height, fits the width, any other
+				// the height; e.g. 1280x720 screen, 1024x512 image gives 1280x640.
+				if(BGTexture.texture.width * Screen.height >= BGTexture.texture.height * Screen.width)
 				{
 					width 	  = Screen.width;
 					height	  = width	  * BGTexture.texture.height / BGTexture.texture.width;; 					

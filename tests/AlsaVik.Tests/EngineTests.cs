@@ -183,7 +183,7 @@ namespace AlsaVik.Tests
             xAction Finish = Scene.Action(xAction.eType.OnClick, Scene.Step(Target, "Probe/Keep/(Int32)", 77));
             Later.Finish = Finish;
 
-            xAction Action = Scene.Action(xAction.eType.OnClick, Take, Field, Twice, Keep, Ready, Guarded, Off, Later);
+            xAction Action = Scene.Action(xAction.eType.OnClick, Take, Field, Twice, Keep, Ready, Guarded, Off, Later, new xActionParam(Later));
             Action.SendMessage("OnClick");
             First.Ready = true;
             Action.SendMessage("OnClick");
@@ -195,7 +195,7 @@ namespace AlsaVik.Tests
 
             Engine.RunFor(0.3f);
             Assert.Equal(1, First.Hits);
-            Assert.Equal(2, Second.Hits);
+            Assert.Equal(4, Second.Hits);
             Assert.Equal(77, First.Score);
         }
 
@@ -346,6 +346,18 @@ namespace AlsaVik.Tests
             Engine.Frame();
             Input.ReleaseMouse();
             Assert.Equal(new Vector3(-100, 30, 0), Eye.transform.position);
+
+            // With no GUI camera the main camera stands in, and the ground it sees is no GUI.
+            Drag.enabled = false;
+            Eye.AddComponent<xDragCamera>().GroundLayerMask = 1 << 8;
+            Engine.Frame();
+            Input.MoveMouse(new Vector3(640, 360, 0));
+            Input.PressMouse();
+            Engine.Frame();
+            Input.MoveMouse(new Vector3(740, 330, 0));
+            Engine.Frame();
+            Input.ReleaseMouse();
+            Assert.Equal(new Vector3(-200, 60, 0), Eye.transform.position);
         }
     }
 
@@ -390,6 +402,7 @@ namespace AlsaVik.Tests
             Texture2D Image = new Texture2D(1024, 512);
             Assert.Equal(new Rect(-512, -256, 1024, 512), SplashScreen(xSplashScreen.eScaleType.Center, Image).pixelInset);
             Assert.Equal(new Rect(-640, -320, 1280, 640), SplashScreen(xSplashScreen.eScaleType.ScaleToFit, Image).pixelInset);
+            Assert.Equal(new Rect(-360, -360, 720, 720), SplashScreen(xSplashScreen.eScaleType.ScaleToFit, new Texture2D(512, 512)).pixelInset);
             GUITexture Fill = SplashScreen(xSplashScreen.eScaleType.ScaleToFill, Image);
             Assert.Equal(new Rect(-640, -360, 1280, 720), Fill.pixelInset);
             Assert.Same(Image, Fill.texture);
@@ -488,6 +501,11 @@ namespace AlsaVik.Tests
             Android.Send("buy", Params => Answer = Params, "gem");
             Assert.Equal(new[] { "com.unity3d.player.UnityPlayer.currentActivity.OnUnity(buy,gem)" }, AndroidJavaObject.Calls);
             Assert.Equal(new[] { "id", "pw" }, Answer);
+            // A callback that asks again with its own key is answered by the next reply.
+            Android.Send("poll", Params => Android.Send("poll", Again => Answer = Again));
+            Android.OnRecv("poll¡wait");
+            Android.OnRecv("poll¡done");
+            Assert.Equal(new[] { "done" }, Answer);
             Application.isEditor = true;
         }
     }
