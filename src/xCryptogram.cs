@@ -77,7 +77,7 @@ namespace AlsaVik
                     cryptoProvider.Key = key;
                     cryptoProvider.IV = iv;
 
-                    ICryptoTransform encryptor = cryptoProvider.CreateEncryptor(cryptoProvider.Key, cryptoProvider.IV);
+                    using ICryptoTransform encryptor = cryptoProvider.CreateEncryptor(cryptoProvider.Key, cryptoProvider.IV);
 
                     // RijndaelManaged defaults to CBC mode with PKCS7 padding, so the output is
                     // rounded up to the next 16-byte block. For example, 20 bytes in gives 32
@@ -141,7 +141,7 @@ namespace AlsaVik
                     cryptoProvider.Key = key;
                     cryptoProvider.IV = iv;
 
-                    ICryptoTransform decryptor = cryptoProvider.CreateDecryptor(cryptoProvider.Key, cryptoProvider.IV);
+                    using ICryptoTransform decryptor = cryptoProvider.CreateDecryptor(cryptoProvider.Key, cryptoProvider.IV);
 
                     // A wrong key or IV usually fails padding removal and returns null here; it
                     // can also return garbage bytes without failing.

@@ -81,17 +81,20 @@ namespace AlsaVik
             bool Flag = false;
             int Count = 0;
 
-            if (sLImit.TryGetValue(Key, out Count))
+            lock (sLImit)
             {
-                if (Count < Limit)
+                if (sLImit.TryGetValue(Key, out Count))
+                {
+                    if (Count < Limit)
+                        Flag = true;
+                }
+                else
+                {
                     Flag = true;
-            }
-            else
-            {
-                Flag = true;
-            }
+                }
 
-            sLImit[Key] = ++Count;
+                sLImit[Key] = ++Count;
+            }
 
             if (Flag)
                 xDebug.Log(StartDepth, Values);

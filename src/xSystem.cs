@@ -54,9 +54,9 @@ namespace AlsaVik
 
         public static string GetDirectoryName(string PathName)
         {
-            // Path.GetDirectoryName returns null for a root path, and Regex.Replace throws on null
-            // input.
-            return sDirSpliterRegex.Replace(Path.GetDirectoryName(PathName), xSystem.DirSpliter);
+            // Path.GetDirectoryName returns null for a root path, and so does this.
+            string DirectoryName = Path.GetDirectoryName(PathName);
+            return DirectoryName == null ? null : sDirSpliterRegex.Replace(DirectoryName, xSystem.DirSpliter);
         }
     }
 }

@@ -217,21 +217,23 @@ namespace AlsaVik
 
             try
             {
-                // This check runs without a lock, so two first constructions at once can each
-                // start a watcher. It is a background thread, so it does not keep the program
-                // running.
-                if (sThread == null)
+                // This check runs under a lock, so two first constructions at once start one
+                // watcher. It is a background thread, so it does not keep the program running.
+                lock (sActives)
                 {
-                    sThread = new Thread(ThreadCheckTime);
-                    sThread.IsBackground = true;
-                    sThread.Start();
+                    if (sThread == null)
+                    {
+                        sThread = new Thread(ThreadCheckTime);
+                        sThread.IsBackground = true;
+                        sThread.Start();
+                    }
                 }
 
                 int ThreadID = Thread.CurrentThread.ManagedThreadId;
 
                 // The thread is registered before AddLayer, which returns 0 for a thread it cannot
-                // find.
-                xEntity.Lock(ThreadID);
+                // find, under the same lock as every other use of sThreads.
+                xEntity.Lock(sThreads);
                 try
                 {
                     try
@@ -245,7 +247,7 @@ namespace AlsaVik
                 }
                 finally
                 {
-                    xEntity.Unlock(ThreadID, true);
+                    xEntity.Unlock(sThreads, true);
                 }
 
                 //
@@ -503,11 +505,11 @@ namespace AlsaVik
                     try
                     {
                         int ID = 0;
-                        // Removes at most one thread entry with a null value per pass, and only
+                        // Removes at most one entry of a thread that has ended per pass, and only
                         // when its key is greater than 0.
                         foreach (KeyValuePair<int, xThread> Item in sThreads)
                         {
-                            if (Item.Value == null)
+                            if (!Item.Value.Thread.IsAlive)
                             {
                                 ID = Item.Key;
                             }

@@ -22,12 +22,13 @@ namespace AlsaVik
         }
 
         /// <summary>
-        /// Data must not be null. Types without a branch here, such as string and DateTime, are
-        /// stored unchanged. Each result keeps its original boxed type, so the casts in the
+        /// A null Data is returned as it is. Types without a branch here, such as string and
+        /// DateTime, are stored unchanged. Each result keeps its original boxed type, so the casts in the
         /// conversions match.
         /// </summary>
         public static Object XOR(Object Data)
         {
+            if (Data == null) return null;
             Type Tp = Data.GetType();
             if (Data is uint)
             {

@@ -86,6 +86,8 @@ namespace AlsaVik.Tests
             Assert.Equal(-12.5m, new xXorObject(-12.5m).Value);
             Assert.Equal(42, (int)new xXorObject(42).Value);
             Assert.Equal("text", (string)(xXorObject)"text");
+            string Missing = null;
+            Assert.Null(((xXorObject)Missing).Value);
         }
     }
 
