@@ -149,8 +149,8 @@ namespace AlsaVik
 				
 		void OnDestroy()
 		{
-			// Release follows how the asset was obtained: cached ones drop a reference, others are
-			// destroyed here.
+			// Release follows how the asset was obtained: cached ones drop a reference, downloaded
+			// ones are destroyed here and a project asset from Resources is unloaded.
 			if(Asset != null)
 			{
 				if(UseMemoryCache)
@@ -163,7 +163,6 @@ namespace AlsaVik
 				}
 				else
 				{
-					DestroyImmediate(Asset, true);
 					Resources.UnloadAsset(Asset);
 				}
 				Asset = null;

@@ -14,7 +14,9 @@ namespace AlsaVik
 		
 		protected override void OnNotUnityLoad(WWW www)
 		{
-			if(www.texture != null)
+			// Each read of www.texture decodes a new texture, so it is read once and freed below.
+			Texture2D Downloaded = www.texture;
+			if(Downloaded != null)
 			{
 				TextureFormat Format = TextureFormat.RGBA32; 
 				
@@ -28,9 +30,10 @@ namespace AlsaVik
 					Format = TextureFormat.PVRTC_RGB4;
 				}
 				
-				Texture	= new Texture2D(www.texture.width, www.texture.height, Format, false);
+				Texture	= new Texture2D(Downloaded.width, Downloaded.height, Format, false);
 				www.LoadImageIntoTexture(Texture);
-				Asset = Texture;				
+				Asset = Texture;
+				Destroy(Downloaded);				
 			}
 		}
 		

@@ -251,12 +251,14 @@ namespace AlsaVik
                         xDebug.Log("ReqCount===============================>{0}" + RequestCount + ", Action : " + Action + ", ErrorMessage : " + ERROR);
 
                     // Only empty replies and exceptions reach this limit. When it is hit, the
-                    // coroutine ends without setting ReqState back to Idle.
+                    // callbacks still waiting for this batch are dropped and ReqState goes back to
+                    // Idle, so later requests are sent.
                     if (RequestCount >= MaxRequestRetryCount)
                     {
                         xDebug.LogError(string.Format("Recv[{0}] | {1} | {2}", RequestCount, Action, ERROR));
                         Error((int)eErrorCode.WWW_ReceiveRetryOverError);// RETRY 서버가 다운되었습니다.
-                        yield break;
+                        ResponseQueue.Clear();
+                        break;
                     }
 
                     //0.5초 딜레이후 재시도
@@ -361,27 +363,29 @@ namespace AlsaVik
                             // given.
                             if (ResponseQueue.Count > 0)
                             {
-                                ResponseQueue.Dequeue()(packet);
+                                ActionCallback Callback = ResponseQueue.Dequeue();
 
                                 //stream 파라미터를 1개씩 전달함
                                 if (_Params.ContainsKey("stream"))
                                 {
                                     //데이터를 Vertex 단위로 파싱
                                     string stream = (string)_Params["stream"];
-                                    // Drops the leading packet from the stored stream, so that a
-                                    // retry after an exception does not resend packets whose
-                                    // replies were already handed out.
+                                    // Drops the leading packet from the stored stream before its
+                                    // callback runs, so that a retry after an exception, even one
+                                    // the callback throws, does not resend packets whose replies
+                                    // were already handed out.
                                     int vi = stream.IndexOf(A);
 
                                     if (vi != -1)
                                         _Params["stream"] = stream.Substring(vi + 1, stream.Length - (vi + 1));
 
                                 }
+                                Callback(packet);
                             }
                             else if (_Collback != null)
                                 _Collback(packet);
                         }
-                        // Leaving the loop here is the only path that resets ReqState to Idle.
+                        // Leaving the loop here or at the retry limit resets ReqState to Idle.
                         break;
                     }
                     catch (Exception e)

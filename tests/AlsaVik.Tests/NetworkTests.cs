@@ -104,6 +104,13 @@ namespace AlsaVik.Tests
                 Assert.Equal(Encoding.UTF8.GetByteCount(First + Second), xUnityNetworkClient.SentBytes);
                 Assert.Equal(Encoding.UTF8.GetByteCount(string.Concat(Packets.Select(p => p + "¡"))), xUnityNetworkClient.RecvBytes);
 
+                // A callback that throws: the retry sends only the packets not yet answered.
+                string Next = null;
+                GameClient.Send(new Hashtable { { "a", "boom" } }, p => throw new Exception(p));
+                GameClient.Send(new Hashtable { { "a", "next" } }, p => Next = p);
+                Assert.True(Engine.RunUntil(() => Next != null && !Client.IsRequesting()));
+                Assert.Equal("a=next¿", Next);
+
                 xUnityNetwork.MaxRequestingPacketCount = 1;
                 Assert.True(GameClient.Send(new Hashtable { { "a", 1 } }, null));
                 Assert.True(GameClient.Send(new Hashtable { { "a", 2 } }, null));
@@ -129,6 +136,18 @@ namespace AlsaVik.Tests
             {
                 GameClient.Send(new Hashtable { { "a", "x" } }, null);
                 Assert.True(Engine.RunUntil(() => Errors.Contains((int)xUnityNetwork.eErrorCode.Logout)));
+
+                // Empty replies until the retry limit: the batch is dropped and the next one is sent.
+                Start("file://" + Folder);
+                File.WriteAllText(Folder + "reply", "");
+                string Stale = null, Fresh = null;
+                GameClient.Send(new Hashtable { { "a", "x" } }, p => Stale = p);
+                Assert.True(Engine.RunUntil(() => Errors.Contains((int)xUnityNetwork.eErrorCode.WWW_ReceiveRetryOverError)));
+                File.WriteAllText(Folder + "reply", xCryptogram.EncryptString("ok¡", IV, Key));
+                GameClient.Send(new Hashtable { { "a", "y" } }, p => Fresh = p);
+                Assert.True(Engine.RunUntil(() => Fresh != null));
+                Assert.Equal("ok", Fresh);
+                Assert.Null(Stale);
 
                 Errors.Clear();
                 Start("http://127.0.0.1:" + Files.FreePort() + "/");
