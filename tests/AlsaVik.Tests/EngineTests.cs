@@ -329,34 +329,20 @@ namespace AlsaVik.Tests
             Drag.GUICamera = Gui.GetComponent<Camera>();
             Drag.GroundLayerMask = 1 << 8;
             Engine.Frame();
+            Action<Vector3, Vector3> Swipe = (From, To) => { Input.MoveMouse(From); Input.PressMouse(); Engine.Frame(); Input.MoveMouse(To); Engine.Frame(); Input.ReleaseMouse(); };
 
-            Input.MoveMouse(new Vector3(640, 360, 0));
-            Input.PressMouse();
-            Engine.Frame();
-            Input.MoveMouse(new Vector3(740, 330, 0));
-            Engine.Frame();
-            Input.ReleaseMouse();
+            Swipe(new Vector3(640, 360, 0), new Vector3(740, 330, 0));
             Assert.Equal(new Vector3(-100, 30, 0), Eye.transform.position);
             Assert.Equal(new Vector3(-100, 30, 99.5f), Drag.CameraTargetPos);
 
-            Input.MoveMouse(new Vector3(1140, 360, 0));
-            Input.PressMouse();
-            Engine.Frame();
-            Input.MoveMouse(new Vector3(1160, 380, 0));
-            Engine.Frame();
-            Input.ReleaseMouse();
+            Swipe(new Vector3(1140, 360, 0), new Vector3(1160, 380, 0));
             Assert.Equal(new Vector3(-100, 30, 0), Eye.transform.position);
 
             // With no GUI camera the main camera stands in, and the ground it sees is no GUI.
             Drag.enabled = false;
             Eye.AddComponent<xDragCamera>().GroundLayerMask = 1 << 8;
             Engine.Frame();
-            Input.MoveMouse(new Vector3(640, 360, 0));
-            Input.PressMouse();
-            Engine.Frame();
-            Input.MoveMouse(new Vector3(740, 330, 0));
-            Engine.Frame();
-            Input.ReleaseMouse();
+            Swipe(new Vector3(640, 360, 0), new Vector3(740, 330, 0));
             Assert.Equal(new Vector3(-200, 60, 0), Eye.transform.position);
         }
     }
