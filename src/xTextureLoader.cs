@@ -32,8 +32,8 @@ namespace AlsaVik
 				
 				Texture	= new Texture2D(Downloaded.width, Downloaded.height, Format, false);
 				www.LoadImageIntoTexture(Texture);
-				Asset = Texture;
-				Destroy(Downloaded);				
+				Asset = Texture;				
+				Destroy(Downloaded);
 			}
 		}
 		
