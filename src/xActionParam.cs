@@ -935,10 +935,10 @@ namespace AlsaVik
             {
                 // The coroutine runs on the owning action's MonoBehaviour, so disabling or
                 // destroying that object stops pending delayed steps.
-                Action.StartCoroutine(OnDealyAction(Action));
+                Action.StartCoroutine(OnDelayAction(Action));
             }
         }
-        IEnumerator OnDealyAction(xAction Action)
+        IEnumerator OnDelayAction(xAction Action)
         {
             yield return new WaitForSeconds(Delay);
             DoAction(Action);

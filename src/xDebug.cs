@@ -17,7 +17,7 @@ namespace AlsaVik
 
         public static object sLock = new object();
 
-        static Dictionary<string, int> sLImit = new Dictionary<string, int>();
+        static Dictionary<string, int> sLimit = new Dictionary<string, int>();
 
         public static void Log(params object[] Values)
         {
@@ -81,9 +81,9 @@ namespace AlsaVik
             bool Flag = false;
             int Count = 0;
 
-            lock (sLImit)
+            lock (sLimit)
             {
-                if (sLImit.TryGetValue(Key, out Count))
+                if (sLimit.TryGetValue(Key, out Count))
                 {
                     if (Count < Limit)
                         Flag = true;
@@ -93,7 +93,7 @@ namespace AlsaVik
                     Flag = true;
                 }
 
-                sLImit[Key] = ++Count;
+                sLimit[Key] = ++Count;
             }
 
             if (Flag)

@@ -323,14 +323,14 @@ namespace AlsaVik
         /// <summary>
         /// IsDispose is set even after a failure, so a scope is closed at most once.
         /// </summary>
-        protected virtual void Dispose(bool maniged)
+        protected virtual void Dispose(bool managed)
         {
             if (IsDispose)
                 return;
 
             try
             {
-                if (maniged)
+                if (managed)
                 {
                     //
                     // ThreadID

@@ -190,13 +190,13 @@ namespace AlsaVik
         }
 
         //리쿼스트 전송
-        private static void DirectRequest(Hashtable Params, ActionCallback Collback)
+        private static void DirectRequest(Hashtable Params, ActionCallback DirectCallback)
         {
-            Component.StartCoroutine(RequestAction(Params, Collback));
+            Component.StartCoroutine(RequestAction(Params, DirectCallback));
         }
 
         //라이브 비동기 통신 (쿠폰,키값,DLC 대응!)
-        private static IEnumerator RequestAction(Hashtable Params, ActionCallback Collback)
+        private static IEnumerator RequestAction(Hashtable Params, ActionCallback DirectCallback)
         {
             // Set before the first yield so that RequestRoutine sees the busy state as soon as
             // StartCoroutine returns.
@@ -204,7 +204,6 @@ namespace AlsaVik
 
             // Works on a copy, because the "stream" entry is trimmed as replies are handed out.
             Hashtable _Params = new Hashtable(Params);
-            ActionCallback _Collback = Collback;
 
             string Action = "";
             string ERROR = "";
@@ -245,8 +244,8 @@ namespace AlsaVik
                 }
                 if (RequestCount > 0)
                 {
-                    if (_Collback != null && _Collback.Method != null)
-                        xDebug.Log(string.Format("ReqCount===============================>{0}|{1}", RequestCount, _Collback.Method.Name));
+                    if (DirectCallback != null && DirectCallback.Method != null)
+                        xDebug.Log(string.Format("ReqCount===============================>{0}|{1}", RequestCount, DirectCallback.Method.Name));
                     else
                         xDebug.Log("ReqCount===============================>{0}" + RequestCount + ", Action : " + Action + ", ErrorMessage : " + ERROR);
 
@@ -382,8 +381,8 @@ namespace AlsaVik
                                 }
                                 Callback(packet);
                             }
-                            else if (_Collback != null)
-                                _Collback(packet);
+                            else if (DirectCallback != null)
+                                DirectCallback(packet);
                         }
                         // Leaving the loop here or at the retry limit resets ReqState to Idle.
                         break;
