@@ -977,8 +977,8 @@ namespace AlsaVik
                     // Cleared first so a failed invocation leaves null, which a later step's
                     // condition treats as false.
                     Return = null;
-                    String[] S = MemberName.Split('/');
-                    if (S.Length < 2)
+                    String[] NameParts = MemberName.Split('/');
+                    if (NameParts.Length < 2)
                     {
                         return;
                     }
@@ -1004,11 +1004,11 @@ namespace AlsaVik
                         }
                         if (Component == null)
                         {
-                            Return = Target.GetType().GetMethod(S[1], Parameters).Invoke(Target, Params);
+                            Return = Target.GetType().GetMethod(NameParts[1], Parameters).Invoke(Target, Params);
                         }
                         else
                         {
-                            Return = Component.GetType().GetMethod(S[1], Parameters).Invoke(Component, Params);
+                            Return = Component.GetType().GetMethod(NameParts[1], Parameters).Invoke(Component, Params);
                         }
                     }
                     else if (MInfo.Info.MemberType == MemberTypes.Field)
@@ -1017,11 +1017,11 @@ namespace AlsaVik
                         {
                             // Only a method call sets Return; after a field assignment it stays
                             // null.
-                            Target.GetType().GetField(S[1]).SetValue(Target, GetParam(0));
+                            Target.GetType().GetField(NameParts[1]).SetValue(Target, GetParam(0));
                         }
                         else
                         {
-                            Component.GetType().GetField(S[1]).SetValue(Component, GetParam(0));
+                            Component.GetType().GetField(NameParts[1]).SetValue(Component, GetParam(0));
                         }
                     }
                 }

@@ -70,13 +70,13 @@ namespace AlsaVik
 			return CacheInfo;
 		}
 		
-		public void	Remove(string AssetURL)
+		public void	Remove(string AssetPath)
 		{
-			Log("AssetCache.Remove"+AssetURL);
+			Log("AssetCache.Remove"+AssetPath);
 			try
 			{		
 				// An unknown path is ignored; the count can fall below zero without error.
-				MemoryCaches[AssetURL].RefCount--;
+				MemoryCaches[AssetPath].RefCount--;
 			}
 			catch {}
 		}			

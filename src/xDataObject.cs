@@ -489,22 +489,22 @@ namespace AlsaVik
             }
             else if (Type == typeof(xDataDateTime))
             {
-                DateTime DecimalValue = new DateTime();
+                DateTime DateTimeValue = new DateTime();
                 if (Value is DateTime)
                 {
-                    DecimalValue = ((DateTime)Value);
+                    DateTimeValue = ((DateTime)Value);
                 }
                 // This conversion runs even when Value is already a DateTime, so a DateTime passes
                 // through Convert unchanged. If the conversion fails, the result keeps the value
                 // set above, or default(DateTime).
                 try
                 {
-                    DecimalValue = Convert.ToDateTime(Value);
+                    DateTimeValue = Convert.ToDateTime(Value);
                 }
                 catch
                 {
                 }
-                return new xDataDateTime(DecimalValue, Modify);
+                return new xDataDateTime(DateTimeValue, Modify);
             }
             else if (Type == typeof(xDataString))
             {
