@@ -227,8 +227,7 @@ namespace AlsaVik
         {
             // Falling back to Item.name keeps the prefab's name rather than the clone's.
             if (ItemName == null || ItemName.Length == 0) { ItemName = Item.name; }
-            GameObject Inst = CreateChild(Parent, Item, ItemName);
-            return Inst;
+            return CreateChild(Parent, Item, ItemName);
         }
 
         /// <summary>

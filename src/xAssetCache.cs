@@ -14,7 +14,7 @@ namespace AlsaVik
 		/// <summary>
 		/// Seconds an unreferenced entry lingers, measured from its last Add.
 		/// </summary>
-		const double LifeTime = 10.0f;
+		const double LifeTime = 10.0;
 		
 		public class Info
 		{

@@ -145,8 +145,7 @@ namespace AlsaVik
 
                     // A wrong key or IV usually fails padding removal and returns null here; it
                     // can also return garbage bytes without failing.
-                    byte[] returnbytes = decryptor.TransformFinalBlock(data, DataOffset, DataSize);
-                    return returnbytes;
+                    return decryptor.TransformFinalBlock(data, DataOffset, DataSize);
                 }
             }
             catch

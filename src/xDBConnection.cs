@@ -1075,7 +1075,6 @@ namespace AlsaVik
 		{
 			// Unsigned kinds share the signed column of the same width. For example xDataUInt and
 			// xDataInt both become INT.
-			Type T = Data.GetType();
 			switch (ConnectionInfo.Type)
 			{
 				case eType.MySQL:

@@ -180,12 +180,9 @@ namespace AlsaVik
             // below throws.
             T Instance = (T)Activator.CreateInstance(typeof(T));
             xDataRow NewRow = (xDataRow)(object)Instance;
-            int i = 0; object[] PrimaryKeys = new object[PrimaryKey.Count];
             foreach (xDataColumn Col in PrimaryKey.Values)
             {
-                PrimaryKeys[i] = Col.DefaultValue;
-                NewRow[Col.Name] = xDataObject.CreateDataObject(Col.DataType, PrimaryKeys[i], true);
-                i++;
+                NewRow[Col.Name] = xDataObject.CreateDataObject(Col.DataType, Col.DefaultValue, true);
             }
             return NewRow;
         }

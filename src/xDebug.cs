@@ -238,12 +238,8 @@ namespace AlsaVik
                 if (FileName == null)
                     FileName = string.Format("{0}-{1}.log", Header, xTime.DateToString(DateTime.Now));
 
-                string AA = "";
-
                 //for ios 저장단위는 PersitantPath는 Documents폴더에만 저장가능하여 Application.internalAppPath를 사용할수없다
-                AA = FileName;
-
-                using (FileStream fs = new FileStream(AA, FileMode.Append))
+                using (FileStream fs = new FileStream(FileName, FileMode.Append))
                 using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
                 {
                     sw.WriteLine(Message);

@@ -36,7 +36,7 @@ namespace AlsaVik
 			BGTexture = gameObject.AddComponent<GUITexture>();				
 			// Empty slots are passed over; the first is known to hold an image.
 			Texture2D[] Images = Array.FindAll(BGImages, Image => Image != null);
-			BGTexture.texture = (Texture)Images[UnityEngine.Random.Range(0, Images.Length)];						
+			BGTexture.texture = Images[UnityEngine.Random.Range(0, Images.Length)];						
 			BGTexture.transform.position = new Vector3(0.5f, 0.5f, 0.0f);
 			// Zero scale makes pixelInset alone decide the on-screen size.
 			BGTexture.transform.localScale = new Vector3(0.0f, 0.0f, 1.0f);	
@@ -54,7 +54,7 @@ namespace AlsaVik
 				if(BGTexture.texture.width * Screen.height >= BGTexture.texture.height * Screen.width)
 				{
 					width 	  = Screen.width;
-					height	  = width	  * BGTexture.texture.height / BGTexture.texture.width;; 					
+					height	  = width	  * BGTexture.texture.height / BGTexture.texture.width; 					
 				}
 				else
 				{

@@ -17,73 +17,59 @@ namespace AlsaVik
             if (Object is System.String)
             {
                 // Strings are returned unchanged, without parsing.
-                Object = Value;
-                return (Object);
+                return Value;
             }
             else if (Object is System.Int32)
             {
-                Object = (Int32)Int32.Parse(Value);
-                return (Object);
+                return Int32.Parse(Value);
             }
             else if (Object is System.UInt32)
             {
-                Object = (UInt32)UInt32.Parse(Value);
-                return (Object);
+                return UInt32.Parse(Value);
             }
             else if (Object is System.UInt64)
             {
-                Object = (UInt64)UInt64.Parse(Value);
-                return (Object);
+                return UInt64.Parse(Value);
             }
             else if (Object is System.Byte)
             {
-                Object = (Byte)Byte.Parse(Value);
-                return (Object);
+                return Byte.Parse(Value);
             }
             else if (Object is System.Int16)
             {
-                Object = (Int16)Int16.Parse(Value);
-                return (Object);
+                return Int16.Parse(Value);
             }
             else if (Object is System.UInt16)
             {
-                Object = (UInt16)UInt16.Parse(Value);
-                return (Object);
+                return UInt16.Parse(Value);
             }
             else if (Object is System.Int64)
             {
-                Object = (Int64)Int64.Parse(Value);
-                return (Object);
+                return Int64.Parse(Value);
             }
             else if (Object is System.Single)
             {
-                Object = (Single)float.Parse(Value);
-                return (Object);
+                return float.Parse(Value);
             }
             else if (Object is System.Double)
             {
-                Object = (Double)double.Parse(Value);
-                return (Object);
+                return double.Parse(Value);
             }
             else if (Object is System.Boolean)
             {
-                Object = (Boolean)Boolean.Parse(Value);
-                return (Object);
+                return Boolean.Parse(Value);
             }
             else if (Object is System.DateTime)
             {
-                Object = (DateTime)DateTime.Parse(Value);
-                return (Object);
+                return DateTime.Parse(Value);
             }
             else if (Object is System.SByte)
             {
-                Object = (SByte)SByte.Parse(Value);
-                return (Object);
+                return SByte.Parse(Value);
             }
             else if (Object is System.Decimal)
             {
-                Object = (Decimal)Decimal.Parse(Value);
-                return (Object);
+                return Decimal.Parse(Value);
             }
             else return (null);
         }

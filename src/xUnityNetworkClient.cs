@@ -105,7 +105,7 @@ namespace AlsaVik
             // the batch is built.
             if (Params == null || Params["a"] == null)
             {
-                Debug.LogWarning(string.Format("Warning : Params Error"));
+                Debug.LogWarning("Warning : Params Error");
                 return false;
             }
 
@@ -281,9 +281,9 @@ namespace AlsaVik
 
                     //stream 키워즈는 암호화 처리를 한다.
                     if ((string)Entry.Key == "stream")
-                        Form.AddField((string)Entry.Key, xCryptogram.EncryptString((string)Entry.Value.ToString(), AppIV, AppKey));
+                        Form.AddField((string)Entry.Key, xCryptogram.EncryptString(Entry.Value.ToString(), AppIV, AppKey));
                     else
-                        Form.AddField((string)Entry.Key, (string)Entry.Value.ToString());
+                        Form.AddField((string)Entry.Key, Entry.Value.ToString());
 
                     c++;
                 }
@@ -310,7 +310,7 @@ namespace AlsaVik
                     {
                         ErrorCode = eErrorCode.UnknownError;
                         ERROR = www.error;
-                        ERRORMSG = www.error; ;
+                        ERRORMSG = www.error;
                         continue;
                     }
                     try

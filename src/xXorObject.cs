@@ -29,7 +29,6 @@ namespace AlsaVik
         public static Object XOR(Object Data)
         {
             if (Data == null) return null;
-            Type Tp = Data.GetType();
             if (Data is uint)
             {
                 return xXorUInt.XOR((uint)Data);
