@@ -8,7 +8,7 @@ namespace AlsaVik
         /// The key is drawn once per process from 1..254, so it is never 0 and every stored byte
         /// differs from its plain value.
         /// </summary>
-        private static byte sKey = (byte)(new Random().Next(1, 0xFF));
+        private static byte sKey = (byte)(new Random().Next(1, byte.MaxValue));
 
         private byte mValue   = 0;
 

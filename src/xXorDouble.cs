@@ -8,7 +8,7 @@ namespace AlsaVik
         /// <summary>
         /// The key is drawn once per process from 1..254 and shared with xXorDecimal.
         /// </summary>
-        public static byte sKey = (byte)(new Random().Next(1, 0xFF));
+        public static byte sKey = (byte)(new Random().Next(1, byte.MaxValue));
 
         private double mValue = 0;
 

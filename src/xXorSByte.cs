@@ -7,7 +7,7 @@ namespace AlsaVik
         /// <summary>
         /// The key is in 1..126, so it is non-zero and leaves the sign bit unchanged.
         /// </summary>
-        private static sbyte sKey = (sbyte)(new Random().Next(1, 127));
+        private static sbyte sKey = (sbyte)(new Random().Next(1, sbyte.MaxValue));
 
         private sbyte mValue = 0;
 

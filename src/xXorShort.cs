@@ -7,7 +7,7 @@ namespace AlsaVik
         /// <summary>
         /// The key is in 1..32766, so it is non-zero and leaves the sign bit unchanged.
         /// </summary>
-        private static short sKey = (short)(new Random().Next(1, 32767));
+        private static short sKey = (short)(new Random().Next(1, short.MaxValue));
 
         private short mValue = 0;
 

@@ -7,7 +7,7 @@ namespace AlsaVik
         /// <summary>
         /// The key is one non-zero char from 1..0xFFFE, applied to every char in the string.
         /// </summary>
-        private static char sKey = (char)(new Random().Next(1, 0xFFFF));
+        private static char sKey = (char)(new Random().Next(1, char.MaxValue));
 
         private string mValue;
 

@@ -7,7 +7,7 @@ namespace AlsaVik
         /// <summary>
         /// The key is in 1..65534, so it is non-zero.
         /// </summary>
-        private static ushort sKey = (ushort)(new Random().Next(1, 65535));
+        private static ushort sKey = (ushort)(new Random().Next(1, ushort.MaxValue));
 
         private ushort mValue = 0;
 
