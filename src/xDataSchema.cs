@@ -177,8 +177,8 @@ namespace AlsaVik
                 IndexKeys = new xDictionary<string, xDictionary<string, xDataColumn>>();
                 Columns = new xDictionary<string, xDataColumn>();
 
-                T DataRowType = (T)Activator.CreateInstance(typeof(T));
-                xDataRow DataRow = (xDataRow)(object)DataRowType;
+                T Instance = (T)Activator.CreateInstance(typeof(T));
+                xDataRow DataRow = (xDataRow)(object)Instance;
                 DataRow.State = xDataRow.eState.Select;
 
                 Name = DataRow.Type.Name;
